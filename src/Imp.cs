@@ -313,6 +313,7 @@ namespace Imp
 
             LoadoutAPI.AddSkillDef(primarySkillDef2);
             LoadoutAPI.AddSkill(typeof(BleedSec2));
+            LoadoutAPI.AddSkill(typeof(BleedPrim2));
 
             // Array.Resize allocates a new array and writes it back into the family's variants
             // field through ref. The family therefore holds the extended array.
