@@ -13,7 +13,7 @@ namespace RoR2
 
     public enum DamageColorIndex { Default, Bleed }
 
-    public enum AttackerFiltering { Default, AlwaysHit, NeverHit, NeverHitSelf }
+    public enum AttackerFiltering { Default, NeverHit, NeverHitSelf }
 
     public struct ProcChainMask { }
 
@@ -24,7 +24,6 @@ namespace RoR2
         public GameObject attacker;
         public GameObject inflictor;
         public Vector3 position;
-        public Vector3 force;
         public float procCoefficient = 1f;
         public DamageType damageType;
         public DamageColorIndex damageColorIndex;
@@ -94,7 +93,7 @@ namespace RoR2
 
     public struct BlastAttack
     {
-        public enum FalloffModel { None, Linear, SweetSpot }
+        public enum FalloffModel { None }
 
         public struct Result
         {
@@ -176,7 +175,7 @@ namespace RoR2
 
     public class BulletAttack
     {
-        public enum FalloffModel { None, DefaultBullet, Buckshot }
+        public enum FalloffModel { None }
 
         public GameObject owner;
         public GameObject weapon;
@@ -215,7 +214,7 @@ namespace RoR2
 
     public class BullseyeSearch
     {
-        public enum SortMode { None, Distance, Angle }
+        public enum SortMode { Distance }
 
         private List<HurtBox> candidates = new List<HurtBox>();
 
@@ -271,7 +270,6 @@ namespace RoR2.Projectile
     {
         public float damage;
         public bool crit;
-        public float force;
         public DamageColorIndex damageColorIndex;
         public DamageType damageType;
     }
@@ -319,7 +317,6 @@ namespace RoR2.Projectile
             if (fireProjectileInfo.speedOverride > 0f) controller.speed = fireProjectileInfo.speedOverride;
             ProjectileDamage projectileDamage = projectile.GetComponent<ProjectileDamage>();
             projectileDamage.damage = fireProjectileInfo.damage;
-            projectileDamage.force = fireProjectileInfo.force;
             projectileDamage.crit = fireProjectileInfo.crit;
             projectileDamage.damageColorIndex = fireProjectileInfo.damageColorIndex;
             Game.projectiles.Add(controller);

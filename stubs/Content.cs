@@ -110,7 +110,6 @@ namespace RoR2
             HurtBoxGroup hurtBoxGroup = model.gameObject.AddComponent<HurtBoxGroup>();
             HurtBox hurtBox = Child(model, "HurtBox", new Vector3(0, 1, 0)).gameObject.AddComponent<HurtBox>();
             hurtBox.healthComponent = healthComponent;
-            hurtBox.hurtBoxGroup = hurtBoxGroup;
             hurtBoxGroup.hurtBoxes = new[] { hurtBox };
             model.gameObject.AddComponent<Animator>();
 

@@ -17,11 +17,11 @@ namespace RoR2
 
     public enum TeamIndex { None = -1, Neutral, Player, Monster }
 
-    public enum HullClassification { Human, Golem, BeetleQueen }
+    public enum HullClassification { Human }
 
     public enum SkillSlot { Primary, Secondary, Utility, Special }
 
-    public enum ItemDisplayRuleType { ParentedPrefab, LimbMask }
+    public enum ItemDisplayRuleType { ParentedPrefab }
 
     [Flags]
     public enum LimbFlags { None = 0 }
@@ -133,15 +133,8 @@ namespace RoR2
         public class Node
         {
             public readonly string name;
-            public readonly bool isFolder;
-            public readonly Node parent;
 
-            public Node(string name, bool isFolder, Node parent = null)
-            {
-                this.name = name;
-                this.isFolder = isFolder;
-                this.parent = parent;
-            }
+            public Node(string name, bool isFolder, Node parent = null) { this.name = name; }
         }
     }
 
@@ -430,7 +423,6 @@ namespace RoR2
     public class HurtBox : MonoBehaviour
     {
         public HealthComponent healthComponent;
-        public HurtBoxGroup hurtBoxGroup;
     }
 
     public class HitBox : MonoBehaviour { }
