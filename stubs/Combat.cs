@@ -49,7 +49,7 @@ namespace RoR2
             CharacterBody attackerBody = damageInfo.attacker ? damageInfo.attacker.GetComponent<CharacterBody>() : null;
             if ((damageInfo.damageType & DamageType.BleedOnHit) != 0 && attackerBody)
             {
-                Game.bleeds.Add(new Game.Bleed { victim = this, attacker = damageInfo.attacker, tickDamage = attackerBody.damage * 0.2f, ticksLeft = 5 });
+                Game.bleeds.Add(new Game.Bleed { victim = this, attacker = damageInfo.attacker, tickDamage = attackerBody.damage * 0.2f, ticksLeft = Game.bleedTicks });
             }
         }
 

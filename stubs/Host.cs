@@ -23,6 +23,7 @@ namespace RoR2
         }
 
         public const float bleedDuration = 1.3f;
+        public const int bleedTicks = 5;
 
         internal static readonly List<Bleed> bleeds = new List<Bleed>();
         internal static readonly List<ProjectileController> projectiles = new List<ProjectileController>();
@@ -151,7 +152,7 @@ namespace RoR2
             foreach (ProjectileController projectile in projectiles.ToArray()) Fly(projectile, dt);
             projectiles.RemoveAll(projectile => !projectile);
             foreach (Bleed bleed in bleeds.ToArray()) TickBleed(bleed, dt);
-            bleeds.RemoveAll(bleed => bleed.ticksLeft <= 0);
+            bleeds.RemoveAll(bleed => bleed.ticksLeft <= 0 || !bleed.victim);
         }
 
         // A projectile flies along its rotation; it explodes on reaching an enemy body, or when its
@@ -182,8 +183,8 @@ namespace RoR2
         private static void TickBleed(Bleed bleed, float dt)
         {
             bleed.timer += dt;
-            if (bleed.timer < bleedDuration / 5f || !bleed.victim) return;
-            bleed.timer -= bleedDuration / 5f;
+            if (bleed.timer < bleedDuration / bleedTicks || !bleed.victim) return;
+            bleed.timer -= bleedDuration / bleedTicks;
             bleed.ticksLeft--;
             bleed.victim.TakeDamage(new DamageInfo
             {
