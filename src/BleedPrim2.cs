@@ -101,7 +101,7 @@ namespace Imp
             }
             Ray aimRay = GetAimRay();
             // Finds the nearest enemy within 5 units and a 55° cone of the aim, with line of sight
-            // required.
+            // required; allies are not counted.
             enemyFinder = new BullseyeSearch();
             enemyFinder.maxDistanceFilter = 5f;
             enemyFinder.maxAngleFilter = 55f;
@@ -109,6 +109,7 @@ namespace Imp
             enemyFinder.searchOrigin = aimRay.origin;
             enemyFinder.searchDirection = aimRay.direction;
             enemyFinder.filterByLoS = true;
+            enemyFinder.teamMaskFilter = TeamMask.GetEnemyTeams(attack.teamIndex);
             enemyFinder.sortMode = BullseyeSearch.SortMode.Distance;
         }
 
@@ -171,13 +172,13 @@ namespace Imp
             stopWatch += Time.fixedDeltaTime;
 
 
-            // Slashing versus spikes can change only during the first 0.4 s and is fixed after
-            // that. This is measured in real seconds, not as a share of duration.
-            if (foundAnyTarget && stopWatch < 0.4f)
+            // Slashing versus spikes can change only during the first 0.4 s, measured in real
+            // seconds, and not once a spike or a slash has gone out.
+            if (foundAnyTarget && stopWatch < 0.4f && spikesfired == 0)
             {
                 attacktype = 1;
             }
-            if (!foundAnyTarget && stopWatch < 0.4f)
+            if (!foundAnyTarget && stopWatch < 0.4f && slashCount == 0)
             {
                 attacktype = 0;
             }

@@ -60,8 +60,8 @@ namespace Imp
             if (this.characterModel)
             {
                 CharacterModel characterModel = this.characterModel;
-                // Invisibility is lowered only in OnExit. The hurtbox counter is lowered in the
-                // slam or final-blast branch instead.
+                // Invisibility and the hurtbox counter are lowered in OnExit, however the state
+                // ends.
                 int invisibilityCount = characterModel.invisibilityCount;
                 characterModel.invisibilityCount = invisibilityCount + 1;
             }
@@ -159,13 +159,6 @@ namespace Imp
                     temporaryOverlay.alphaCurve = AnimationCurve.EaseInOut(0f, 1f, 1f, 0f);
                     temporaryOverlay.animateShaderAlpha = true;
                 }
-                // Hurtboxes come back before leaving on the slam path.
-                if (this.hurtboxGroup)
-                {
-                    HurtBoxGroup hurtBoxGroup = this.hurtboxGroup;
-                    int hurtBoxesDeactivatorCounter = hurtBoxGroup.hurtBoxesDeactivatorCounter;
-                    hurtBoxGroup.hurtBoxesDeactivatorCounter = hurtBoxesDeactivatorCounter - 1;
-                }
                 Util.PlaySound(EntityStates.ImpBossMonster.GroundPound.initialAttackSoundString, base.gameObject);
                 this.outer.SetNextStateToMain();
                 return;
@@ -175,8 +168,7 @@ namespace Imp
                 && this.attacktype == 1)
             {
                 Util.PlaySound(EntityStates.ImpBossMonster.GroundPound.initialAttackSoundString, base.gameObject);
-                // The motor stays disabled across all five blasts and is enabled again only after
-                // the last one.
+                // The motor stays disabled across all five blasts and is enabled again in OnExit.
                 base.characterMotor.enabled = false;
 
                 // Subtracting keeps leftover time, so the spacing does not drift when a tick
@@ -212,19 +204,9 @@ namespace Imp
 
                 this.totalBulletsFired++;
 
-                // After the fifth blast, hurtboxes and the motor are restored before returning to
-                // the main state.
+                // After the fifth blast the state returns to the main state.
                 if(this.totalBulletsFired == this.blastCount && base.isAuthority)
                 {
-                    if (this.hurtboxGroup)
-                    {
-                        HurtBoxGroup hurtBoxGroup = this.hurtboxGroup;
-                        int hurtBoxesDeactivatorCounter = hurtBoxGroup.hurtBoxesDeactivatorCounter;
-                        hurtBoxGroup.hurtBoxesDeactivatorCounter = hurtBoxesDeactivatorCounter - 1;
-                    }
-
-                    base.characterMotor.enabled = true;
-
                     this.outer.SetNextStateToMain();
                     return;
                 }
@@ -281,6 +263,13 @@ namespace Imp
                 int invisibilityCount = characterModel.invisibilityCount;
                 characterModel.invisibilityCount = invisibilityCount - 1;
             }
+            if (this.hurtboxGroup)
+            {
+                HurtBoxGroup hurtBoxGroup = this.hurtboxGroup;
+                int hurtBoxesDeactivatorCounter = hurtBoxGroup.hurtBoxesDeactivatorCounter;
+                hurtBoxGroup.hurtBoxesDeactivatorCounter = hurtBoxesDeactivatorCounter - 1;
+            }
+            base.characterMotor.enabled = true;
 
             base.PlayAnimation("Gesture, Additive", "BlinkEnd");
             base.OnExit();

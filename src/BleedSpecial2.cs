@@ -97,7 +97,7 @@ namespace Imp
         }
         protected BlastAttack.Result detonate()
         {
-            BlastAttack blastAttack = default(BlastAttack);
+            BlastAttack blastAttack = new BlastAttack();
 
             blastAttack.attacker = base.gameObject;
             blastAttack.inflictor = base.gameObject;

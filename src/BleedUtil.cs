@@ -148,12 +148,15 @@ namespace Imp
             }
 
 
-            if (isAuthority)
+            if (NetworkServer.active)
             {
                 // SlashBuff lasts 5 s and makes BleedPrim's next swing deal 1.25x damage. Only the
-                // authority grants these buffs.
+                // server grants these buffs; the authority sets sprinting.
                 base.characterBody.AddTimedBuff(Imp.SlashBuff, 5f);
                 base.characterBody.AddTimedBuff(RoR2.BuffIndex.BugWings, 1f);
+            }
+            if (isAuthority)
+            {
                 base.characterBody.isSprinting = true;
                 
             }

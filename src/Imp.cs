@@ -322,7 +322,7 @@ namespace Imp
             {
                 skillDef = primarySkillDef2,
                 unlockableName = "",
-                viewableNode = new ViewablesCatalog.Node(primarySkillDef.skillNameToken, false, null)
+                viewableNode = new ViewablesCatalog.Node(primarySkillDef2.skillNameToken, false, null)
             };
         }
 
@@ -469,7 +469,7 @@ namespace Imp
             {
                 skillDef = utilitySkillDef2,
                 unlockableName = "",
-                viewableNode = new ViewablesCatalog.Node(utilitySkillDef.skillNameToken, false, null)
+                viewableNode = new ViewablesCatalog.Node(utilitySkillDef2.skillNameToken, false, null)
             };
 
         }

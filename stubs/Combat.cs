@@ -225,12 +225,15 @@ namespace RoR2
         public float maxAngleFilter = 180f;
         public bool filterByLoS = true;
         public SortMode sortMode = SortMode.Distance;
+        public TeamMask teamMaskFilter;
 
-        // Active hurt boxes within the distances and the angle of the search direction, nearest first.
+        // Active hurt boxes of the filter's teams within the distances and the angle of the search
+        // direction, nearest first.
         public void RefreshCandidates()
         {
             candidates = Game.HurtBoxes()
-                .Where(hurtBox => Vector3.Distance(hurtBox.transform.position, searchOrigin) >= minDistanceFilter
+                .Where(hurtBox => teamMaskFilter.HasTeam(TeamComponent.GetObjectTeam(hurtBox.healthComponent.gameObject))
+                    && Vector3.Distance(hurtBox.transform.position, searchOrigin) >= minDistanceFilter
                     && Vector3.Distance(hurtBox.transform.position, searchOrigin) <= maxDistanceFilter
                     && Vector3.Angle(searchDirection, hurtBox.transform.position - searchOrigin) <= maxAngleFilter)
                 .OrderBy(hurtBox => Vector3.Distance(hurtBox.transform.position, searchOrigin)).ToList();

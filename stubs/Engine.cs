@@ -407,6 +407,12 @@ namespace UnityEngine
 namespace UnityEngine.Networking
 {
     public class NetworkIdentity : Component { }
+
+    // The one local player hosts the game, so the server is always active.
+    public static class NetworkServer
+    {
+        public static bool active { get { return true; } }
+    }
 }
 
 namespace UnityEngine.Assertions

@@ -280,6 +280,16 @@ namespace RoR2
         }
     }
 
+    // A set of teams; the default holds every team.
+    public struct TeamMask
+    {
+        private int excluded;
+
+        public static TeamMask GetEnemyTeams(TeamIndex teamIndex) { return new TeamMask { excluded = 1 << (int)teamIndex }; }
+
+        internal bool HasTeam(TeamIndex teamIndex) { return (excluded & 1 << (int)teamIndex) == 0; }
+    }
+
     public class InputBankTest : MonoBehaviour
     {
         public struct ButtonState

@@ -51,6 +51,7 @@ namespace Imp.Tests
         {
             Game.SetVariant(game.Imp, SkillSlot.Primary, 1);
             CharacterBody far = game.Enemy(0, 1, 10);
+            Game.Spawn(Resources.Load<GameObject>("Prefabs/CharacterBodies/LemurianBody"), new Vector3(0, 0, 2), TeamIndex.Player);
             Game.Hold(game.Imp, SkillSlot.Primary, 1f);
             Assert.Equal(new[] { 7f, 7f }, game.Direct(far));
 
@@ -161,6 +162,13 @@ namespace Imp.Tests
             Assert.Equal(new[] { 20f, 20f, 20f, 20f, 20f }, game.Direct(enemy));
             Assert.True(game.Imp.GetComponent<CharacterMotor>().enabled);
             Assert.True(game.Visible(game.Imp) && game.Hittable(game.Imp));
+
+            game.Weapon.SetNextState(new BleedSpecial());
+            Game.Run(0.3f);
+            Assert.False(game.Hittable(game.Imp));
+            Assert.True(game.Weapon.SetInterruptState(new Idle(), InterruptPriority.Vehicle));
+            Game.Run(0.05f);
+            Assert.True(game.Hittable(game.Imp));
         }
 
         [Fact]
