@@ -72,7 +72,7 @@ namespace Imp
             
             base.characterBody.SetAimTimer(this.duration);
             Util.PlayScaledSound(EntityStates.ImpMonster.DoubleSlash.enterSoundString, base.gameObject, this.attackSpeedStat);
-            if ((bool)this.modelAnimator)
+            if (this.modelAnimator)
             {
                 // Both layers play over 90% of the duration so the animation finishes before the
                 // state ends.

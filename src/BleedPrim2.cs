@@ -94,7 +94,7 @@ namespace Imp
                 characterBody.SetAimTimer(duration);
                 Util.PlayScaledSound(DoubleSlash.enterSoundString, base.gameObject, attackSpeedStat);
 
-                if ((bool)modelAnimator)
+                if (modelAnimator)
             {
                 PlayAnimation("Gesture, Additive", "DoubleSlash", "DoubleSlash.playbackRate", duration * 0.9f);
                 PlayAnimation("Gesture, Override", "DoubleSlash", "DoubleSlash.playbackRate", duration * 0.9f);
@@ -132,19 +132,19 @@ namespace Imp
                 Util.PlaySound(DoubleSlash.slashSoundString, base.gameObject);
                 EffectManager.SimpleMuzzleFlash(DoubleSlash.swipeEffectPrefab, base.gameObject, muzzleName, transmit: true);
                 slashCount++;
-                    if ((bool)modelTransform)
+                    if (modelTransform)
                     {
                         // Picks the hit box group by name. With no match, the group is null.
                         attack.hitBoxGroup = Array.Find(modelTransform.GetComponents<HitBoxGroup>(), (HitBoxGroup element) => element.groupName == hitBoxGroupName);
                     }
-                    if ((bool)base.healthComponent)
+                    if (base.healthComponent)
                     {
                         // Pushes the character forward by selfForce on each slash.
                         base.healthComponent.TakeDamageForce(base.characterDirection.forward * selfForce, alwaysApply: true, disableAirControlUntilCollision: false);
                     }
                     // Lets the second slash hit targets the first one already struck.
                     attack.ResetIgnoredHealthComponents();
-                    if ((bool)base.characterDirection)
+                    if (base.characterDirection)
                     {
                         attack.forceVector = base.characterDirection.forward * DoubleSlash.forceMagnitude;
                     }
@@ -166,8 +166,7 @@ namespace Imp
                 enemyFinder.RefreshCandidates();
                 // Keeps the character's own hurt boxes out of the results.
                 enemyFinder.FilterOutGameObject(base.gameObject);
-                HurtBox val = enemyFinder.GetResults().FirstOrDefault();
-                foundAnyTarget = val;
+                foundAnyTarget = enemyFinder.GetResults().FirstOrDefault();
             }
             stopWatch += Time.fixedDeltaTime;
 

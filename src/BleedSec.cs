@@ -45,11 +45,11 @@ namespace Imp
             this.projectileCount = 5;
             Util.PlaySound(EntityStates.ImpBossMonster.FireVoidspikes.enterSoundString, base.gameObject);
             this.projectilesfired = 0;
-            if ((bool)this.modelAnimator)
+            if (this.modelAnimator)
             {
                 base.PlayAnimation("Gesture, Override", "DoubleSlash", "DoubleSlash.playbackRate", this.duration);
             }
-            if ((bool)base.characterBody)
+            if (base.characterBody)
             {
                 base.characterBody.SetAimTimer(this.duration);
             }
@@ -67,7 +67,7 @@ namespace Imp
             // One spike per tick, and only when an animator exists. Spikes fire before the exit
             // check below, so if the duration ends in fewer than five ticks, fewer than five
             // spikes go out.
-            if (base.isAuthority && (bool)this.modelAnimator && this.projectilesfired < this.projectileCount)
+            if (base.isAuthority && this.modelAnimator && this.projectilesfired < this.projectileCount)
             {
                 EffectManager.SimpleMuzzleFlash(EntityStates.ImpBossMonster.FireVoidspikes.swipeEffectPrefab, base.gameObject, "FireVoidspikesL", true);
                 Util.PlaySound(EntityStates.ImpBossMonster.FireVoidspikes.attackSoundString, base.gameObject);

@@ -70,7 +70,7 @@ namespace Imp
 
             Util.PlaySound(EntityStates.ImpBossMonster.FireVoidspikes.enterSoundString, base.gameObject);
             this.projectilesfired = 0;
-            if ((bool)base.characterBody)
+            if (base.characterBody)
             {
                 base.characterBody.SetAimTimer(this.duration);
             }
@@ -112,7 +112,7 @@ namespace Imp
             // gone out.
             if (!base.inputBank.skill2.down && base.isAuthority)
             {
-                if ((bool)this.modelAnimator && this.projectilesfired < this.projectileCount)
+                if (this.modelAnimator && this.projectilesfired < this.projectileCount)
                 {
                     // The slash animation is timed from the short base duration, not from the
                     // charge length.
@@ -120,8 +120,7 @@ namespace Imp
 
                     EffectManager.SimpleMuzzleFlash(EntityStates.ImpBossMonster.FireVoidspikes.swipeEffectPrefab, base.gameObject, "FireVoidspikesL", true);
                     Util.PlaySound(EntityStates.ImpBossMonster.FireVoidspikes.attackSoundString, base.gameObject);
-                    Ray aimRay2 = this.GetAimRay();
-                    FireSpike(aimRay2, 0f, 0f, 175f);
+                    FireSpike(this.GetAimRay(), 0f, 0f, 175f);
                     this.projectilesfired++;
                 }
                 if (this.projectilesfired >= this.projectileCount && base.isAuthority)
@@ -148,9 +147,8 @@ namespace Imp
                     bulletCount = 1U,
                     falloffModel = BulletAttack.FalloffModel.None,
                 };
-                LayerIndex world = LayerIndex.world;
                 // Only world geometry stops the beam, so it passes through characters.
-                bulletAttack.stopperMask = world.mask;
+                bulletAttack.stopperMask = LayerIndex.world.mask;
                 bulletAttack.procCoefficient = 1.01f;
                 // For example, damageStat 12 gives 60 damage, plus a 1 s stun.
                 bulletAttack.damage = 5f * this.damageStat;

@@ -59,18 +59,14 @@ namespace Imp
 
             if (this.characterModel)
             {
-                CharacterModel characterModel = this.characterModel;
                 // Invisibility and the hurtbox counter are lowered in OnExit, however the state
                 // ends.
-                int invisibilityCount = characterModel.invisibilityCount;
-                characterModel.invisibilityCount = invisibilityCount + 1;
+                this.characterModel.invisibilityCount++;
             }
 
             if (this.hurtboxGroup)
             {
-                HurtBoxGroup hurtBoxGroup = this.hurtboxGroup;
-                int hurtBoxesDeactivatorCounter = hurtBoxGroup.hurtBoxesDeactivatorCounter;
-                hurtBoxGroup.hurtBoxesDeactivatorCounter = hurtBoxesDeactivatorCounter + 1;
+                this.hurtboxGroup.hurtBoxesDeactivatorCounter++;
             }
 
             this.attacktype = 0;
@@ -78,7 +74,7 @@ namespace Imp
             this.blastCount = 5;
 
             // 1 / 5 = 0.2 s between blasts, unaffected by attack speed.
-            this.durationBetweenShots = duration / (float)blastCount;
+            this.durationBetweenShots = duration / blastCount;
 
 
             this.blinkDestination = base.transform.position;
@@ -147,7 +143,7 @@ namespace Imp
 
                 this.modelTransform = base.GetModelTransform();
 
-                if (this.modelTransform && (bool)EntityStates.ImpMonster.BlinkState.destealthMaterial)
+                if (this.modelTransform && EntityStates.ImpMonster.BlinkState.destealthMaterial)
                 {
                     // The overlay goes on the animator's object, so this needs the animator found
                     // at entry.
@@ -174,8 +170,6 @@ namespace Imp
                 // Subtracting keeps leftover time, so the spacing does not drift when a tick
                 // overshoots.
                 this.stopwatchBetweenShots -= this.durationBetweenShots;
-
-                Ray aimRay = base.GetAimRay();
 
                 Transform modelTransform = base.GetModelTransform();
 
@@ -259,15 +253,11 @@ namespace Imp
             base.characterBody.baseJumpPower = 18f;
             if (characterModel)
             {
-                CharacterModel characterModel = this.characterModel;
-                int invisibilityCount = characterModel.invisibilityCount;
-                characterModel.invisibilityCount = invisibilityCount - 1;
+                this.characterModel.invisibilityCount--;
             }
             if (this.hurtboxGroup)
             {
-                HurtBoxGroup hurtBoxGroup = this.hurtboxGroup;
-                int hurtBoxesDeactivatorCounter = hurtBoxGroup.hurtBoxesDeactivatorCounter;
-                hurtBoxGroup.hurtBoxesDeactivatorCounter = hurtBoxesDeactivatorCounter - 1;
+                this.hurtboxGroup.hurtBoxesDeactivatorCounter--;
             }
             base.characterMotor.enabled = true;
 

@@ -42,7 +42,7 @@ namespace Imp
             blastCount = 5;
             // With blastCount 5 and duration 1, a blast fires every 0.2 s, so the state ends after
             // about 1 s.
-            durationBetweenShots = duration / (float)blastCount;
+            durationBetweenShots = duration / blastCount;
             Util.PlaySound(GroundPound.initialAttackSoundString, base.gameObject);
             Util.PlaySound(FireVoidspikes.enterSoundString, base.gameObject);
             // Holds the character in place. OnExit switches the motor back on, so the two must
@@ -61,11 +61,10 @@ namespace Imp
                 // does not drift with frame timing.
                 stopwatchBetweenShots -= durationBetweenShots;
                 Util.PlaySound(DodgeState.dodgeSoundString, base.gameObject);
-                Ray aimRay = GetAimRay();
                 Transform modelTransform = GetModelTransform();
                 // The burning overlay runs on every instance, not only the authority. Each lasts 5
                 // s and removes itself, so up to five can be active at once.
-                if ((bool)modelTransform)
+                if (modelTransform)
                 {
                     TemporaryOverlay temporaryOverlay = modelTransform.gameObject.AddComponent<TemporaryOverlay>();
                     temporaryOverlay.duration = 5f;

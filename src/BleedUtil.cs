@@ -52,16 +52,12 @@ namespace Imp
                 // Invisibility and hurtbox counters are raised here and lowered in OnExit, using
                 // the same cached components. Each entry is therefore balanced by exactly one
                 // exit.
-                CharacterModel characterModel = this.characterModel;
-                int invisibilityCount = characterModel.invisibilityCount;
-                characterModel.invisibilityCount = invisibilityCount + 1;
+                this.characterModel.invisibilityCount++;
             }
 
             if (this.hurtboxGroup)
             {
-                HurtBoxGroup hurtBoxGroup = this.hurtboxGroup;
-                int hurtBoxesDeactivatorCounter = hurtBoxGroup.hurtBoxesDeactivatorCounter;
-                hurtBoxGroup.hurtBoxesDeactivatorCounter = hurtBoxesDeactivatorCounter + 1;
+                this.hurtboxGroup.hurtBoxesDeactivatorCounter++;
             }
             // The direction is taken once at entry, including its vertical part. The dash does not
             // steer afterwards.
@@ -136,15 +132,11 @@ namespace Imp
             }
             if (this.characterModel)
             {
-                CharacterModel characterModel = this.characterModel;
-                int invisibilityCount = characterModel.invisibilityCount;
-                characterModel.invisibilityCount = invisibilityCount - 1;
+                this.characterModel.invisibilityCount--;
             }
             if (this.hurtboxGroup)
             {
-                HurtBoxGroup hurtBoxGroup = this.hurtboxGroup;
-                int hurtBoxesDeactivatorCounter = hurtBoxGroup.hurtBoxesDeactivatorCounter;
-                hurtBoxGroup.hurtBoxesDeactivatorCounter = hurtBoxesDeactivatorCounter - 1;
+                this.hurtboxGroup.hurtBoxesDeactivatorCounter--;
             }
 
 

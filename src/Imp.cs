@@ -317,8 +317,8 @@ namespace Imp
 
             // Array.Resize allocates a new array and writes it back into the family's variants
             // field through ref. The family therefore holds the extended array.
-            Array.Resize(ref (primaryFamily2).variants, (primaryFamily2).variants.Length + 1);
-            (primaryFamily2).variants[(primaryFamily2).variants.Length - 1] = new SkillFamily.Variant
+            Array.Resize(ref primaryFamily2.variants, primaryFamily2.variants.Length + 1);
+            primaryFamily2.variants[primaryFamily2.variants.Length - 1] = new SkillFamily.Variant
             {
                 skillDef = primarySkillDef2,
                 unlockableName = "",
