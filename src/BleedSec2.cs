@@ -54,17 +54,17 @@ namespace Imp
             this.projectileCount = 5;
 
             Transform modelTransform = base.GetModelTransform();
-            Transform transform = modelTransform.GetComponent<ChildLocator>().FindChild("Center");
-            if (transform)
+            Transform center = modelTransform.GetComponent<ChildLocator>().FindChild("Center");
+            if (center)
             {
                 // The charge effect is parented to the "Center" child so it follows the model. Its
                 // particles are stretched to match the charge duration.
-                this.chargeInstance = UnityEngine.Object.Instantiate<GameObject>(EntityStates.LemurianBruiserMonster.ChargeMegaFireball.chargeEffectPrefab, transform.position, transform.rotation);
-                this.chargeInstance.transform.parent = transform;
-                ScaleParticleSystemDuration component = this.chargeInstance.GetComponent<ScaleParticleSystemDuration>();
-                if (component)
+                this.chargeInstance = UnityEngine.Object.Instantiate<GameObject>(EntityStates.LemurianBruiserMonster.ChargeMegaFireball.chargeEffectPrefab, center.position, center.rotation);
+                this.chargeInstance.transform.parent = center;
+                ScaleParticleSystemDuration durationScaler = this.chargeInstance.GetComponent<ScaleParticleSystemDuration>();
+                if (durationScaler)
                 {
-                    component.newDuration = this.duration;
+                    durationScaler.newDuration = this.duration;
                 }
             }
 
@@ -91,17 +91,17 @@ namespace Imp
         {
             base.FixedUpdate();
 
-            float procurementAttackSpeed;
+            float chargeWait;
 
             // The charge wait never drops below 0.5 s. At attack speed 4, duration is 2 / 4 = 0.5.
             // Above that, duration would be shorter, so 0.5 is used instead.
             if(this.attackSpeedStat > 4)
             {
-                procurementAttackSpeed = 0.5f;
+                chargeWait = 0.5f;
             }
             else
             {
-                procurementAttackSpeed = this.duration;
+                chargeWait = this.duration;
             }
 
             this.stopwatch += Time.fixedDeltaTime;
@@ -133,7 +133,7 @@ namespace Imp
 
             // The beam fires on its own as soon as the wait is reached while still held. It does
             // not wait for release.
-            if (base.isAuthority && base.inputBank.skill2.down && this.stopwatch >= procurementAttackSpeed)
+            if (base.isAuthority && base.inputBank.skill2.down && this.stopwatch >= chargeWait)
             {
                 Util.PlaySound(EntityStates.GolemMonster.FireLaser.attackSoundString, base.gameObject);
 

@@ -40,7 +40,7 @@ namespace Imp
 
         public float blastCount;
 
-        public float totalBulletsFired;
+        public float totalBlastsFired;
 
         public int attacktype;
 
@@ -160,7 +160,7 @@ namespace Imp
                 return;
             }
 
-            if(this.stopwatchBetweenShots >= this.durationBetweenShots && this.totalBulletsFired < this.blastCount 
+            if(this.stopwatchBetweenShots >= this.durationBetweenShots && this.totalBlastsFired < this.blastCount 
                 && this.attacktype == 1)
             {
                 Util.PlaySound(EntityStates.ImpBossMonster.GroundPound.initialAttackSoundString, base.gameObject);
@@ -196,10 +196,10 @@ namespace Imp
                 // Each slash animation lasts one blast interval, 0.2 s.
                 base.PlayAnimation("Gesture, Override", "DoubleSlash", "DoubleSlash.playbackRate", BleedSpecial.duration / this.blastCount);
 
-                this.totalBulletsFired++;
+                this.totalBlastsFired++;
 
                 // After the fifth blast the state returns to the main state.
-                if(this.totalBulletsFired == this.blastCount && base.isAuthority)
+                if(this.totalBlastsFired == this.blastCount && base.isAuthority)
                 {
                     this.outer.SetNextStateToMain();
                     return;

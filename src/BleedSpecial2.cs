@@ -24,7 +24,7 @@ namespace Imp
 
         public static int baseBulletCount = 5;
 
-        private int totalBulletsFired;
+        private int totalBlastsFired;
 
         private int blastCount;
 
@@ -55,7 +55,7 @@ namespace Imp
             base.FixedUpdate();
            
                 stopwatchBetweenShots += Time.fixedDeltaTime;
-            if (stopwatchBetweenShots >= durationBetweenShots && totalBulletsFired < blastCount)
+            if (stopwatchBetweenShots >= durationBetweenShots && totalBlastsFired < blastCount)
             {
                 // Subtracting the interval instead of zeroing keeps leftover time, so the cadence
                 // does not drift with frame timing.
@@ -87,9 +87,9 @@ namespace Imp
                     }
                 // Counted on every instance, but only the authority leaves the state once all five
                 // have fired.
-                totalBulletsFired++;
+                totalBlastsFired++;
             }
-            if (totalBulletsFired == blastCount && base.isAuthority)
+            if (totalBlastsFired == blastCount && base.isAuthority)
             {
                 outer.SetNextStateToMain();
             }
