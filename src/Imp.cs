@@ -110,7 +110,7 @@ namespace Imp
                 ///  CHANGES VISUAL  ///
                 myCharacter.GetComponent<ModelLocator>().modelBaseTransform.gameObject.transform.localScale = Vector3.one * 1.7f;
                 // Shifts the enlarged model by one unit of the root's forward vector.
-                myCharacter.GetComponent<ModelLocator>().modelBaseTransform.gameObject.transform.Translate(new Vector3(0, 0, 0) + myCharacter.transform.forward);
+                myCharacter.GetComponent<ModelLocator>().modelBaseTransform.gameObject.transform.Translate(myCharacter.transform.forward);
                 myCharacter.GetComponent<CameraTargetParams>().cameraParams.standardLocalCameraPos = Resources.Load<GameObject>("Prefabs/CharacterBodies/CrocoBody").GetComponent<CameraTargetParams>().cameraParams.standardLocalCameraPos;
                 myCharacter.GetComponent<CharacterBody>().aimOriginTransform.Translate(new Vector3(0, 1, 1));
                 foreach (KinematicCharacterMotor KCCMotor in myCharacter.GetComponentsInChildren<KinematicCharacterMotor>())
@@ -621,7 +621,7 @@ namespace Imp
             VoidSpike.GetComponent<ProjectileImpactExplosion>().blastRadius = 2.5f;
             VoidSpike.GetComponent<ProjectileImpactExplosion>().blastProcCoefficient = 1f;
             VoidSpike.GetComponent<ProjectileImpactExplosion>().lifetimeAfterImpact = 15f;
-            VoidSpike.GetComponent<SphereCollider>().transform.localScale = new Vector3(1, 1, 1);
+            VoidSpike.GetComponent<SphereCollider>().transform.localScale = Vector3.one;
 
             PrefabAPI.RegisterNetworkPrefab(VoidSpike);
 
